@@ -433,6 +433,14 @@ public class GameSceneInputController : MonoBehaviour {
         SceneController.UserInterfaceController.HudUIController.FollowOverlayImage.enabled = false;
     }
 
+    /// <summary>
+    /// Takes the camera controller from the main camera before any Start runs, because Start here
+    /// and GameSceneController.Start already use it.
+    /// </summary>
+    private void Awake () {
+        cameraController = SceneController.MainCamera.GetComponent<CameraController>();
+    }
+
     private void Start () {
         SetNextBodyTemplate("Star - Orange");
         SetNextBodyMass(SceneController.UserInterfaceController.BodySelectionUIController.MassSelector.GetValue());
@@ -659,7 +667,7 @@ public class GameSceneInputController : MonoBehaviour {
                     LaunchVector *= BodyVelocityMultiplier;
 
                     //Make sure it's not NaN
-                    if (float.IsNaN(LaunchVector.x) || float.IsNaN(LaunchVector.y) || float.IsNaN(LaunchVector.y))
+                    if (float.IsNaN(LaunchVector.x) || float.IsNaN(LaunchVector.y) || float.IsNaN(LaunchVector.z))
                     {
                         LaunchVector = Vector3.zero;
                     }

@@ -15,8 +15,8 @@ public class SettingsController : MonoBehaviour {
 	public MainMenuAudioController AudioController;
 	public Slider MusicSlider;
 	public Slider SfxSlider;
-	public Switch ExpertModeSwitch;
-	public Selector QualitySelector;
+	public TwoImageToggle ExpertModeSwitch;
+	public StringSelector QualitySelector;
 
   	private void Start() {
     	// PlayerPrefs returns 0 for a missing key, so an unset flag means first launch and the
@@ -36,7 +36,7 @@ public class SettingsController : MonoBehaviour {
 
 	    // Sets the switch without firing its listeners, so loading the state does not write it
 	    // back.
-	    ExpertModeSwitch.SetSwitchedOnNoListeners(PlayerPrefs.GetInt(ExpertModeKey) == 1);
+	    ExpertModeSwitch.SetIsOnWithoutInvokingListeners(PlayerPrefs.GetInt(ExpertModeKey) == 1);
 	    QualitySelector.SetSelectedItemNoListeners(PlayerPrefs.GetInt(QualityKey));
 	    QualitySelector.DefaultOptionIndex = PlayerPrefs.GetInt(QualityKey);
 	    // Applies the stored level and resolution at startup, which also saves the same index
@@ -62,7 +62,7 @@ public class SettingsController : MonoBehaviour {
   	}
 
   	public void OnOpenSettingsMenu () {
-	    ExpertModeSwitch.SetSwitchedOn(PlayerPrefs.GetInt(ExpertModeKey) == 1);
+	    ExpertModeSwitch.SetIsOn(PlayerPrefs.GetInt(ExpertModeKey) == 1);
   	}
 
 	public void SetQuality(int index) {

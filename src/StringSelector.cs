@@ -19,6 +19,9 @@ public class StringSelection : MonoBehaviour {
 public class StringSelector : MonoBehaviour {
     public string[] Options;
     public string DefaultOption;
+    // Selected at start over DefaultOption when set; SettingsController sets it to the stored
+    // quality level.
+    public int DefaultOptionIndex = -1;
     public int DisplayNumber;
     public GameObject SelectionPrefab;
 
@@ -26,6 +29,9 @@ public class StringSelector : MonoBehaviour {
     public RectTransform OptionsContainer;
 
     public Text SelectedOptionText;
+
+    // Invoked with the index the user picks in the list, not when code selects an option.
+    public OnValueChanged OnValueChanged;
 
     private StringSelection[] selections;
     // index of the selection whose option is loaded
@@ -46,6 +52,9 @@ public class StringSelector : MonoBehaviour {
             if(DefaultOption == Options[i]) {
                 SetOption(i);
             }
+        }
+        if(DefaultOptionIndex >= 0) {
+            SetOption(DefaultOptionIndex);
         }
         // Rebuilding discards the highlight set by SetOption above.
         UpdateOptions();
@@ -105,8 +114,16 @@ public class StringSelector : MonoBehaviour {
         for (int i = 0; i < Options.Length; ++i) {
             if (option == Options[i]) {
                 SetOption(i);
+                OnValueChanged.Invoke(i);
             }
         }
+    }
+    public void SetSelectedItemNoListeners(int index) {
+        // Before Start there are no rows yet; Start then selects DefaultOptionIndex.
+        if(selections == null) {
+            return;
+        }
+        SetOption(index);
     }
     public void SetOption(int index) {
         // Out-of-range indexes are clamped; an empty Options array would still fail reading

@@ -47,6 +47,9 @@ public class TwoImageToggle : MonoBehaviour {
         }
         // Listeners run before isOn changes, so reading IsOn() inside them returns the old state.
         onToggle.Invoke(isOn);
+        SetIsOnWithoutInvokingListeners(isOn);
+    }
+    public void SetIsOnWithoutInvokingListeners(bool isOn) {
         this.isOn = isOn;
         fadeTimeSinceStart = 0;
         if (isOn) {
