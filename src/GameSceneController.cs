@@ -82,6 +82,9 @@ public class GameSceneController : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
+        // Destroy waits for the end of the frame, so the old bodies are taken out now, or the
+        // Quicksave below would copy them too.
+        PhysicsController.Universe.transform.DetachChildren();
         while (QuicksaveUniverse.transform.childCount > 0)
         {
             QuicksaveUniverse.transform.GetChild(0).SetParent(PhysicsController.Universe.transform);

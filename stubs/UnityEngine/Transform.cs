@@ -30,6 +30,7 @@ namespace UnityEngine
         public Transform parent => p;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
+        public void DetachChildren() { foreach (var child in children.ToArray()) child.SetParent(null); }
         // Iterates a snapshot, so changing the children inside a foreach is safe.
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
