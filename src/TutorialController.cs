@@ -400,7 +400,7 @@ public class TutorialController : MonoBehaviour {
                 allowProgression = false;
                 TutorialSelectionButtons.SetActive(true);
                 SceneController.UserInterfaceController.HudUIController.MovementToggle.SetIsOn(true);
-                SceneController.UserInterfaceController.HudUIController.ToolToggle.SetIsOn(true);
+                SceneController.InputController.SetTool(Tool.CREATE);
                 ResetUniverse();
                 SayMessage("What would you like to learn?");
                 break;
