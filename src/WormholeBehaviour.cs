@@ -7,8 +7,8 @@ using UnityEngine;
 public class WormholeBehaviour : MonoBehaviour
 {
     // A body that warped less than this many seconds ago is not warped again, so arriving inside
-    // the other wormhole doesn't send it straight back.
-    public const float WarpCooldown = 1.0f;
+    // the other wormhole doesn't send it straight back. Kept short, as a new body starts at 0.
+    public const float WarpCooldown = 0.1f;
 
     public GameSceneController SceneController;
 
