@@ -115,6 +115,7 @@ static class Levels
 		menu.loader.foreground = Ui("Progress Fill", menu.loader.gameObject, 0, 0).GetComponent<RectTransform>();
 
 		menu.RaycastBlocker = Go("Raycast Blocker").AddComponent<Canvas>();
+		menu.RaycastBlocker.gameObject.AddComponent<ClickBlocker>();
 
 		// The settings controller sits outside the popup container, so it loads the stored
 		// settings at start even though the container starts hidden.
@@ -181,7 +182,8 @@ static class Levels
 		hud.MovementToggle = Switch(hud.gameObject, "Movement", true, on => audio.PlayToggleSound(on), () => hud.MovementToggle.GetComponent<MovementToggleBehaviour>().Toggle());
 		MovementToggleBehaviour movement = hud.MovementToggle.gameObject.AddComponent<MovementToggleBehaviour>();
 		movement.MovementToggle = hud.MovementToggle;
-		GameObject follow = Button(hud.gameObject, "Follow", () => { input.OnFollowPress(); input.OnFollowRelease(); }).gameObject;
+		// A click presses, points and releases at once: the follow area goes under the pointer first.
+		GameObject follow = Button(hud.gameObject, "Follow", () => { input.OnFollowPress(); input.UpdateFollow(UnityEngine.Input.mousePosition, -1); input.OnFollowRelease(); }).gameObject;
 		hud.FollowEnabledImage = Picture(follow, "Following");
 		hud.FollowEnabledImage.enabled = false;
 		hud.FollowOverlayImage = Picture(hud.gameObject, "Follow Overlay");
@@ -220,6 +222,7 @@ static class Levels
 		selection.MassSelector = Selector(selection.gameObject, "Mass", 1000000, 10000000, 1000000, out selection.MassSelectorInput,
 			mass => input.SetNextBodyMass(mass), text => input.SetNextBodyMass(text));
 		selection.MassSelectorDisabler = Go("Mass Lock", selection.MassSelector.gameObject, false);
+		selection.MassSelectorDisabler.AddComponent<ClickBlocker>().Area = selection.MassSelector.gameObject;
 		selection.RPMSelector = Selector(selection.gameObject, "RPM", 0, 100, 5, out selection.RPMSelectorInput,
 			rpm => input.SetNextBodyRPM(rpm), text => input.SetNextBodyRPM(text));
 		selection.IsFixedToggle = Toggle(selection.gameObject, "Fixed", false, on => input.SetNextBodyIsFixed(on));
@@ -360,6 +363,7 @@ static class Levels
 
 		GameObject canvas = Go("Tutorial Canvas");
 		canvas.AddComponent<Canvas>();
+		tutorial.RaycastBlocker.gameObject.AddComponent<ClickBlocker>().Above = canvas;
 		tutorial.TutorialSelectionButtons = Go("Lessons", canvas);
 		Button(tutorial.TutorialSelectionButtons, "Intro Lesson", () => tutorial.SetStep(3));
 		Button(tutorial.TutorialSelectionButtons, "Camera Lesson", () => tutorial.SetStep(8));
@@ -590,5 +594,30 @@ public class ClickTarget : MonoBehaviour
 	public void OnPointerClick()
 	{
 		Target.gameObject.SendMessage(Method);
+	}
+}
+
+/// <summary>
+/// An image that stops the event system's clicks while its object is active: it covers what is
+/// under Area, or with no Area every canvas but Above, the one drawn over it.
+/// </summary>
+public class ClickBlocker : MonoBehaviour
+{
+	public GameObject Area;
+	public GameObject Above;
+
+	public bool Covers(GameObject target)
+	{
+		if (Above != null && Under(target, Above))
+			return false;
+		return Area != null ? Under(target, Area) : target.GetComponentInParent<Canvas>() != null;
+	}
+
+	static bool Under(GameObject target, GameObject root)
+	{
+		for (Transform t = target.transform; t != null; t = t.parent)
+			if (t.gameObject == root)
+				return true;
+		return false;
 	}
 }

@@ -129,6 +129,8 @@ public static class Player
 				continue;
 			if (!OnScreen(go))
 				return go.name + " is on a hidden canvas";
+			if (Blocked(go) != null)
+				return Blocked(go);
 			if (button != null && !button.enabled)
 				return go.name + " is disabled";
 			if (button != null)
@@ -153,6 +155,8 @@ public static class Player
 			return "usage: set NAME VALUE, with NAME an active slider, toggle or input field";
 		if (!OnScreen(go))
 			return go.name + " is on a hidden canvas";
+		if (Blocked(go) != null)
+			return Blocked(go);
 		Slider slider = go.GetComponent<Slider>();
 		Toggle toggle = go.GetComponent<Toggle>();
 		TwoImageToggle switcher = go.GetComponent<TwoImageToggle>();
@@ -162,7 +166,11 @@ public static class Player
 		else if (toggle != null)
 			toggle.isOn = Bool(value);
 		else if (switcher != null)
-			switcher.SetIsOn(Bool(value));
+		{
+			// A switch is only tapped, as a click does.
+			if (switcher.IsOn() != Bool(value))
+				go.GetComponent<Button>().onClick.Invoke();
+		}
 		else if (field != null)
 		{
 			if (!field.enabled)
@@ -186,6 +194,8 @@ public static class Player
 			GameObject go = Find(string.Join(" ", a.Take(i)));
 			if (go == null)
 				continue;
+			if (Blocked(go) != null)
+				return Blocked(go);
 			string method = a[i];
 			string arg = i + 1 < a.Count ? string.Join(" ", a.Skip(i + 1)) : null;
 			MethodInfo found = null;
@@ -203,6 +213,16 @@ public static class Player
 			return "sent " + method + "(" + arg + ") to " + go.name;
 		}
 		return "usage: send NAME METHOD [ARG], with NAME an active object";
+	}
+
+	/// <summary>
+	/// Names the active blocker that covers the object, whose image the event system's raycast
+	/// meets first; null when none does.
+	/// </summary>
+	static string Blocked(GameObject go)
+	{
+		GameObject blocker = Host.SceneRoots().SelectMany(Active).FirstOrDefault(g => g.GetComponent<ClickBlocker>() != null && g.GetComponent<ClickBlocker>().Covers(go));
+		return blocker == null ? null : go.name + " is behind " + blocker.name;
 	}
 
 	static IEnumerable<MonoBehaviour> Scripts(GameObject go)

@@ -323,8 +323,9 @@ public class CameraController : MonoBehaviour
             OnPan(Input.mousePosition);
         }
 
-        int rotationButton = Settings.MouseRotationMode == CameraControllerSettings.MouseRotateType.MiddleButtonDrag ? 2 : 1;
-        if (Input.GetMouseButton(rotationButton))
+        // The middle button rotates in both modes; rotate mode adds the right one.
+        bool rotationButton = Input.GetMouseButton(2) || (Settings.MouseRotationMode == CameraControllerSettings.MouseRotateType.RightButtonDrag && Input.GetMouseButton(1));
+        if (rotationButton)
         {
             OnRotate(Input.mousePosition);
         }

@@ -139,11 +139,21 @@ public class GameSceneInputController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unlike the mass overload, a non-numeric label here throws FormatException to the caller.
+    /// Accepts the text from the RPM selector. Numbers are parsed, and its label "?" maps to 0. Any
+    /// other non-numeric text leaves the old RPM unchanged, as in the mass overload.
     /// </summary>
     public void SetNextBodyRPM(string rpm)
     {
-        NextBodyRPM = int.Parse(rpm);
+        try
+        {
+            NextBodyRPM = int.Parse(rpm);
+        } catch (FormatException)
+        {
+            if(rpm == "?")
+            {
+                NextBodyRPM = 0;
+            }
+        }
     }
 
     public void SetTool(Tool tool)

@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class ParticleSystemDisabler : MonoBehaviour
 {
+    // Serialized, so a copy of a revealed missile (the quicksave) keeps its exhaust on.
+    [SerializeField]
     private bool particlesEnabled;
 
     void OnEnable()

@@ -400,6 +400,8 @@ public class TutorialController : MonoBehaviour {
                 allowProgression = false;
                 TutorialSelectionButtons.SetActive(true);
                 SceneController.UserInterfaceController.HudUIController.MovementToggle.SetIsOn(true);
+                // The camera goes back to pan mode with the toggle, as a tap on it would set it.
+                SceneController.UserInterfaceController.HudUIController.MovementToggle.GetComponent<MovementToggleBehaviour>().Toggle();
                 SceneController.InputController.SetTool(Tool.CREATE);
                 ResetUniverse();
                 SayMessage("What would you like to learn?");

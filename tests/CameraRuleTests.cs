@@ -20,6 +20,31 @@ public class CameraRuleTests : RuleTest
     }
 
     [Fact]
+    public void RotateModeTurnsWithRightAndMiddleButtons()
+    {
+        StartGame();
+        Vector3 start = Game.MainCamera.transform.position;
+        Play("set Movement off", "mouse 400 300", "down 1", "frames 1", "mouse 500 300", "frames 1", "up 1", "frames 1");
+        Vector3 right = Game.MainCamera.transform.position;
+        Play("down 2", "frames 1", "mouse 400 300", "frames 1", "up 2", "frames 1");
+        Assert.Equal(Vector3.zero, Controller().Focus);
+        Assert.True((right - start).magnitude > 1);
+        Near(start, Game.MainCamera.transform.position);
+    }
+
+    [Fact]
+    public void FollowTakesTheBodyNearestThePointer()
+    {
+        StartGame();
+        GravityHandler.G = 0;
+        Launch("Star - Orange", 1000000, Vector3.zero, Vector3.zero);
+        GravityHandler moon = Launch("Moon", 100, new Vector3(40, 0, 0), Vector3.zero);
+        Vector3 beside = Game.MainCamera.WorldToScreenPoint(moon.transform.position + new Vector3(3, 0, 0));
+        Play("mouse " + (int)beside.x + " " + (int)beside.y, "frames 1", "click Follow");
+        Assert.Equal(moon.gameObject, Controller().FollowedGameObject);
+    }
+
+    [Fact]
     public void ZoomStopsAtItsBounds()
     {
         StartGame();

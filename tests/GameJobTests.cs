@@ -283,7 +283,7 @@ public class GameJobTests : GameTest
     {
         Open();
         Tap(400, 300);
-        Choose("Moon");
+        Choose("Missile");
         Tap(600, 300);
         Run("click Quicksave");
         Vector3 saved = Bodies()[1].transform.position;
@@ -293,6 +293,7 @@ public class GameJobTests : GameTest
         string loaded = Play("click Quickload", "frames 1");
 
         Assert.Contains("sound: Rewind", loaded);
+        Assert.Contains("Exhaust  particles on", Run("show Universe"));
         Assert.Equal(2, Bodies().Length);
         Assert.True((moved - saved).magnitude > 1);
         Assert.InRange((Bodies()[1].transform.position - saved).magnitude, 0, 0.1f);

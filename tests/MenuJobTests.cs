@@ -27,10 +27,10 @@ public class MenuJobTests : GameTest
     public void J1_MenuListsSavedGamesAsCards()
     {
         Host.LoadLevel(0);
-        string empty = Play("frames 1", "click Load Game", "show Load Game Screen");
+        string empty = Play("frames 30", "click Load Game", "show Load Game Screen");
         SaveUniverse("First");
         Host.LoadLevel(0);
-        string cards = Play("frames 1", "click Load Game", "show Load Game Screen");
+        string cards = Play("frames 30", "click Load Game", "show Load Game Screen");
 
         Assert.True(Directory.Exists(Saves));
         Assert.Contains("\"No saved games\"", empty);
@@ -45,7 +45,7 @@ public class MenuJobTests : GameTest
     public void J2_NewGameLoadsBehindTheProgressBar()
     {
         Host.LoadLevel(0);
-        string loading = Play("frames 1", "click New Game", "frames 200", "show Menu Canvas");
+        string loading = Play("frames 30", "click New Game", "frames 200", "show Menu Canvas");
         Run("frames 50");
 
         Assert.Contains("anim=Main Menu -> Loading", loading);
@@ -58,7 +58,7 @@ public class MenuJobTests : GameTest
     public void J3_TutorialOpensLevel2()
     {
         Host.LoadLevel(0);
-        Play("frames 1", "click Tutorial", "frames 250");
+        Play("frames 30", "click Tutorial", "frames 250");
 
         Assert.Equal(2, Host.LoadedLevel);
         Assert.Contains("Hello", Run("frames 20") + Run("show Speech"));
@@ -71,7 +71,7 @@ public class MenuJobTests : GameTest
         Vector3 camera = GameObject.Find("Main Camera").transform.position;
         Play("click Settings", "set Gravity 0", "click Close Settings");
         Host.LoadLevel(0);
-        Play("frames 1", "click Load Game", "click Far", "frames 300");
+        Play("frames 30", "click Load Game", "click Far", "frames 300");
 
         GravityHandler body = GameObject.Find("Universe").GetComponentInChildren<GravityHandler>();
         Assert.Equal(1, Host.LoadedLevel);
@@ -88,7 +88,7 @@ public class MenuJobTests : GameTest
         SaveUniverse("Old");
         string file = Path.Combine(Saves, "Old.gs3d");
         Host.LoadLevel(0);
-        string asked = Play("frames 1", "click Load Game", "click Old/Delete", "show Delete Popup");
+        string asked = Play("frames 30", "click Load Game", "click Old/Delete", "show Delete Popup");
         string kept = Play("click Cancel Delete", "frames 50", "show Load Game Screen");
         Assert.True(File.Exists(file));
         string gone = Play("click Old/Delete", "click Confirm Delete", "frames 1", "show Load Game Screen");
@@ -105,13 +105,13 @@ public class MenuJobTests : GameTest
     public void J6_MenuSettingsAreKept()
     {
         Host.LoadLevel(0);
-        Play("frames 1", "click Settings", "frames 1", "set Music Volume 0.3", "set Effects Volume 0.2", "set Expert Mode on", "click Quality", "click High", "click Close Settings");
+        Play("frames 30", "click Settings", "frames 1", "set Music Volume 0.3", "set Effects Volume 0.2", "set Expert Mode on", "click Quality", "click High", "click Close Settings");
         Host.LoadLevel(0);
-        string again = Play("frames 1", "click Settings", "frames 1", "show Settings Popup");
+        string again = Play("frames 30", "click Settings", "frames 1", "show Settings Popup");
         Host.Reset();
         Player.Setup();
         Host.LoadLevel(0);
-        string later = Play("frames 1", "click Settings", "frames 1", "show Settings Popup");
+        string later = Play("frames 30", "click Settings", "frames 1", "show Settings Popup");
 
         foreach (string shown in new[] { again, later })
         {
@@ -127,7 +127,7 @@ public class MenuJobTests : GameTest
     public void J7_MenuNavigation()
     {
         Host.LoadLevel(0);
-        string load = Play("frames 1", "click Load Game", "show Menu Canvas");
+        string load = Play("frames 30", "click Load Game", "show Menu Canvas");
         string back = Play("click Back", "show Menu Canvas");
         string links = Play("click Facebook", "click Exit");
 

@@ -9,6 +9,8 @@ public class MenuRuleTests : RuleTest
     public void LoadingWaitsForTheFullProgressBar()
     {
         Host.LoadLevel(0);
+        Assert.Contains("New Game is behind Raycast Blocker", Run("click New Game"));
+        Run("frames 30");
         Run("click New Game");
         Run("frames 235");
         Assert.Equal(0, Host.LoadedLevel);

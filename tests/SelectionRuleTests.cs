@@ -23,6 +23,8 @@ public class SelectionRuleTests : RuleTest
         Run("click Moon");
         Assert.Equal(100, Next());
         Run("click Black Hole");
+        Assert.Contains("Mass + is behind Mass Lock", Run("click Mass +"));
+        Assert.Contains("is behind Mass Lock", Run("send Mass OnPlusPress"));
         Assert.Equal(int.MaxValue, Next());
         Assert.Contains("input \"Ridiculous\" locked", Run("show Mass"));
         Assert.Contains("Mass Lock", Run("show Mass"));
@@ -47,8 +49,11 @@ public class SelectionRuleTests : RuleTest
         Run("set \"Mass Input\" 700");
         Run("set \"Mass Input\" lots");
         Assert.Equal(700, Next());
-        Assert.Contains("FormatException", Run("set \"RPM Input\" ?"));
-        Assert.Equal(5, Game.InputController.NextBodyRPM);
+        Run("set \"RPM Input\" ?");
+        Assert.Equal(0, Game.InputController.NextBodyRPM);
+        Run("set \"RPM Input\" 7");
+        Run("set \"RPM Input\" abc");
+        Assert.Equal(7, Game.InputController.NextBodyRPM);
     }
 
     [Fact]

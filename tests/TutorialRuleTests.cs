@@ -24,6 +24,27 @@ public class TutorialRuleTests : RuleTest
     }
 
     [Fact]
+    public void BlockerLetsOnlyTheTutorialsOwnClicksThrough()
+    {
+        StartGame(2);
+        Assert.Contains("Settings is behind Tutorial Blocker", Run("click Settings"));
+        Run("send Tutorial SetStep 2");
+        Assert.Contains("clicked Camera Lesson", Run("click Camera Lesson"));
+        Run("send Tutorial SetStep 31");
+        Assert.Contains("clicked Settings", Run("click Settings"));
+    }
+
+    [Fact]
+    public void LessonMenuPutsTheCameraBackInPanMode()
+    {
+        StartGame(2);
+        CameraController camera = Game.InputController.cameraController;
+        Play("send Tutorial SetStep 18", "click Tutorial Movement", "send Tutorial SetStep 2", "send Tutorial SetStep 11", "frames 1");
+        Play("mouse 300 300", "down 1", "frames 1", "mouse 500 300", "frames 1", "up 1", "frames 1");
+        Assert.True(camera.Focus.magnitude > 10);
+    }
+
+    [Fact]
     public void TimedStepAdvancesOnlyOnItsOwnStep()
     {
         StartGame(2);
