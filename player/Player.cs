@@ -129,8 +129,9 @@ public static class Player
 				continue;
 			if (!OnScreen(go))
 				return go.name + " is on a hidden canvas";
-			if (Blocked(go) != null)
-				return Blocked(go);
+			string blocked = Blocked(go);
+			if (blocked != null)
+				return blocked;
 			if (button != null && !button.enabled)
 				return go.name + " is disabled";
 			if (button != null)
@@ -155,8 +156,9 @@ public static class Player
 			return "usage: set NAME VALUE, with NAME an active slider, toggle or input field";
 		if (!OnScreen(go))
 			return go.name + " is on a hidden canvas";
-		if (Blocked(go) != null)
-			return Blocked(go);
+		string blocked = Blocked(go);
+		if (blocked != null)
+			return blocked;
 		Slider slider = go.GetComponent<Slider>();
 		Toggle toggle = go.GetComponent<Toggle>();
 		TwoImageToggle switcher = go.GetComponent<TwoImageToggle>();
@@ -194,8 +196,9 @@ public static class Player
 			GameObject go = Find(string.Join(" ", a.Take(i)));
 			if (go == null)
 				continue;
-			if (Blocked(go) != null)
-				return Blocked(go);
+			string blocked = Blocked(go);
+			if (blocked != null)
+				return blocked;
 			string method = a[i];
 			string arg = i + 1 < a.Count ? string.Join(" ", a.Skip(i + 1)) : null;
 			MethodInfo found = null;
