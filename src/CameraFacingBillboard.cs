@@ -26,7 +26,7 @@ public class CameraFacingBillboard : MonoBehaviour
             Vector3 faceDirection = CameraToFace.transform.up;
             if (RotationPlaneNormal != Vector3.zero)
             {
-                up = Vector3.Cross(RotationPlaneNormal, Vector3.Cross(RotationPlaneNormal, CameraToFace.transform.position - transform.position));
+                up = transform.position - Vector3.Cross(RotationPlaneNormal, Vector3.Cross(RotationPlaneNormal, CameraToFace.transform.position - transform.position));
                 faceDirection = RotationPlaneNormal;
             }
  

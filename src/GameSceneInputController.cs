@@ -112,8 +112,8 @@ public class GameSceneInputController : MonoBehaviour {
 
     /// <summary>
     /// Accepts the text from the mass selector. Numbers are parsed, and the two special labels map
-    /// to int.MaxValue and 0. Any other non-numeric text leaves the old mass unchanged, and an
-    /// overflowing number throws OverflowException, which is not caught here.
+    /// to int.MaxValue and 0. Any other non-numeric text, or a number out of the int range, leaves
+    /// the old mass unchanged.
     /// </summary>
     public void SetNextBodyMass(string mass)
     {
@@ -130,6 +130,8 @@ public class GameSceneInputController : MonoBehaviour {
             {
                 NextBodyMass = 0;
             }
+        } catch (OverflowException)
+        {
         }
     }
 
@@ -140,7 +142,7 @@ public class GameSceneInputController : MonoBehaviour {
 
     /// <summary>
     /// Accepts the text from the RPM selector. Numbers are parsed, and its label "?" maps to 0. Any
-    /// other non-numeric text leaves the old RPM unchanged, as in the mass overload.
+    /// other non-numeric or out-of-range text leaves the old RPM unchanged, as in the mass overload.
     /// </summary>
     public void SetNextBodyRPM(string rpm)
     {
@@ -153,6 +155,8 @@ public class GameSceneInputController : MonoBehaviour {
             {
                 NextBodyRPM = 0;
             }
+        } catch (OverflowException)
+        {
         }
     }
 
@@ -376,7 +380,10 @@ public class GameSceneInputController : MonoBehaviour {
         if (particleSystemDisablers != null && NextBodyPrefabName == "Missile")
         {
             // Missiles get no spin.
-            NextBodyRPM = 0;
+            foreach (SimpleSpin spin in NextBody.GetComponents<SimpleSpin>())
+            {
+                spin.RevolutionsPerMinute = 0;
+            }
 
             foreach(ParticleSystemDisabler disabler in particleSystemDisablers)
             {
@@ -420,6 +427,7 @@ public class GameSceneInputController : MonoBehaviour {
         NextBody.transform.SetParent(SceneController.PhysicsController.Universe.transform);
 
         NextBody = null;
+        LaunchVector = Vector3.zero;
     }
 
     /// <summary>
@@ -664,7 +672,7 @@ public class GameSceneInputController : MonoBehaviour {
             //Fancy reveal animation / update
             if (phase == TouchPhase.Moved)
             {
-                if (timeSincePress >= LaunchDelay && NextBody != null)
+                if (timeSincePress >= LaunchDelay && NextBody != null && !NextBody.activeSelf)
                 {
                     RevealNextBody();
                 }

@@ -34,8 +34,8 @@ public class IntSelector : MonoBehaviour {
         SetValue(value,false);
     }
     /// <summary>
-    /// Reads the typed text into value without clamping or firing events; unparsable text other
-    /// than the two special strings becomes 0.
+    /// Reads the typed text into value without clamping or firing events; unparsable or
+    /// out-of-range text other than the two special strings becomes 0.
     /// </summary>
     public void UpdateValue() {
         int temp = 0;
@@ -48,6 +48,7 @@ public class IntSelector : MonoBehaviour {
             if(NumberDisplay.text == "?") {
                 temp = 0;
             }
+        } catch(System.OverflowException e) {
         }
         value = temp;
     }

@@ -44,9 +44,6 @@ public class LaunchVectorRenderer : MonoBehaviour
 		// A zero vector means no drag yet, so no arrow is drawn.
 		if (InputController.LaunchVector == Vector3.zero)
 			return;
-		lineMaterial.SetPass(0);
-		GL.PushMatrix();
-		GL.Begin(GL.LINES);
 		if (InputController.InvalidLaunch)
 		{
 			lineMaterial.SetColor ("_Color", invalidColor);
@@ -55,6 +52,9 @@ public class LaunchVectorRenderer : MonoBehaviour
 		{
 			lineMaterial.SetColor ("_Color", validColor);
 		}
+		lineMaterial.SetPass(0);
+		GL.PushMatrix();
+		GL.Begin(GL.LINES);
 		GL.Vertex3(InputController.NextBody.transform.position.x, InputController.NextBody.transform.position.y, InputController.NextBody.transform.position.z);
 		// The shaft runs opposite the launch vector, from the body to position minus LaunchVector.
 		GL.Vertex3(InputController.NextBody.transform.position.x - InputController.LaunchVector.x, InputController.NextBody.transform.position.y - InputController.LaunchVector.y, InputController.NextBody.transform.position.z - InputController.LaunchVector.z);
@@ -81,6 +81,7 @@ public class LaunchVectorRenderer : MonoBehaviour
 		if (InputController.NextBody == null || InputController.OrbitCenter == null)
 			return;
 		
+		orbitMaterial.SetColor ("_Color", orbitColor);
 		orbitMaterial.SetPass(0);
 		GL.PushMatrix();
 
@@ -105,7 +106,6 @@ public class LaunchVectorRenderer : MonoBehaviour
 		float radius = sideVector.magnitude;
 		// This is the key part: Making a circle 
 		GL.Begin(GL.LINES); //We need to use Lines, otherwise the pixel wouldn't be connected
-		orbitMaterial.SetColor ("_Color", orbitColor);
 		// About 629 steps of 0.01 radians; with GL.LINES consecutive points are paired, so every
 		// other gap is left undrawn.
 		for(float i=0; i < 2*Mathf.PI; i+=0.01f) //Going 360 degree in 0.01 steps

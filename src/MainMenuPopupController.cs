@@ -22,6 +22,8 @@ public class MainMenuPopupController : MonoBehaviour
 
 	public void Show()
 	{
+		// A hide still waiting to turn the container off would hide this popup.
+		StopAllCoroutines ();
 		PopupContainer.SetActive (true);
 		PopupAnimator.SetBool ("isVisible", true);
 		PopupAnimator.Play ("Show");

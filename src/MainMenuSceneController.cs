@@ -163,7 +163,13 @@ public class MainMenuSceneController : MonoBehaviour
 		foreach (GameObject child in children)
 		{
 			// Children are collected first and unparented before Destroy, so the container is
-			// empty right away while Destroy waits for frame end.
+			// empty right away while Destroy waits for frame end. A loaded screenshot goes too.
+			Sprite screenshot = child.GetComponent<SavedGameInstance> ().ScreenshotImage.sprite;
+			if (screenshot != null)
+			{
+				Destroy (screenshot.texture);
+				Destroy (screenshot);
+			}
 			child.transform.SetParent (null);
 			Destroy (child);
 		}
@@ -177,10 +183,9 @@ public class MainMenuSceneController : MonoBehaviour
 	public void LoadGameInstances ()
 	{
 		string savePath = Application.persistentDataPath + "/saves";
-		string[] files = System.IO.Directory.GetFiles(savePath);
+		string[] files = System.IO.Directory.GetFiles(savePath, "*.gs3d");
 
-		// Counts every file, including non-save ones, when deciding whether to show the empty
-		// text.
+		// Only save files count when deciding whether to show the empty text.
 		NoSavedGamesText.SetActive (files.Length == 0);
 
 		foreach (string s in files)
@@ -205,8 +210,8 @@ public class MainMenuSceneController : MonoBehaviour
 		containerTransform.sizeDelta = new Vector2 (containerTransform.sizeDelta.x + instanceTransform.sizeDelta.x + padding, containerTransform.sizeDelta.y);
 		SavedGameInstance savedGameInstance = newInstance.GetComponent<SavedGameInstance> ();
 		savedGameInstance.FileName = fileName;
-		// Hours print in 24-hour form with an AM or PM suffix, e.g. 14:05 PM.
-		savedGameInstance.DateTimeText.text = save.TimeCreated.Day + "/" + save.TimeCreated.Month + "/" + save.TimeCreated.Year + " " + (save.TimeCreated.Hour < 10 ? "0" : string.Empty) + save.TimeCreated.Hour % 24 + ":" + (save.TimeCreated.Minute < 10 ? "0" : string.Empty) + save.TimeCreated.Minute + " " + (save.TimeCreated.Hour >= 12 ? "PM" : "AM");
+		// Hours print in 12-hour form with an AM or PM suffix, e.g. 02:05 PM.
+		savedGameInstance.DateTimeText.text = save.TimeCreated.Day + "/" + save.TimeCreated.Month + "/" + save.TimeCreated.Year + " " + save.TimeCreated.ToString ("hh") + ":" + (save.TimeCreated.Minute < 10 ? "0" : string.Empty) + save.TimeCreated.Minute + " " + (save.TimeCreated.Hour >= 12 ? "PM" : "AM");
 		savedGameInstance.ObjectCountText.text = "Objects: " + save.Objects.Count;
 		savedGameInstance.SceneController = this;
 		savedGameInstance.SaveNameText.text = save.Name;

@@ -23,6 +23,8 @@ public class PopupController : MonoBehaviour
 
 	public void Show()
 	{
+		// A hide still waiting to turn the container off would hide this popup.
+		StopAllCoroutines ();
 		PopupContainer.SetActive (true);
 		PopupAnimator.SetBool ("isVisible", true);
 		PopupAnimator.Play ("Show");

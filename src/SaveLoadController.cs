@@ -47,6 +47,7 @@ public class SaveFile
         RenderTexture.active = null;
         UnityEngine.Object.Destroy (renderTexture);
         byte[] screenshot = screenshotTexture.EncodeToPNG ();
+        UnityEngine.Object.Destroy (screenshotTexture);
         var path = SavedGamesPath + name + ".gs3d - screenshot.png";
         File.WriteAllBytes (path, screenshot);
         if(movementPlaneRenderer != null)
@@ -124,8 +125,8 @@ public class SaveFile
             gravityBehaviour.FixedPosition = simObj.IsFixed;
             gravityBehaviour.Velocity = new Vector3 (simObj.VelocityX, simObj.VelocityY, simObj.VelocityZ);
             gravityBehaviour.PrefabName = simObj.PrefabName;
-            gravityBehaviour.AffectedByGravity = true;
-            gravityBehaviour.ProducesGravity = true;
+            gravityBehaviour.AffectedByGravity = simObj.AffectedByGravity;
+            gravityBehaviour.ProducesGravity = simObj.ProducesGravity;
             gravityBehaviour.enabled = true;
             if (simObj.PrefabName == "Asteroid 1" || simObj.PrefabName=="Asteroid 2" || simObj.PrefabName=="Asteroid 3")
             {
@@ -171,6 +172,7 @@ public class SaveFile
             var collisionHandler = body.AddComponent<CollisionHandler> ();
             collisionHandler.SceneController = sceneController;
             collisionHandler.Gravity = gravityBehaviour;
+            collisionHandler.AllowCollisionsObject = simObj.AllowCollisionsObject;
 
             if (simObj.PrefabName != "Asteroid 1" && simObj.PrefabName != "Asteroid 2" && simObj.PrefabName != "Asteroid 3")
             {

@@ -56,8 +56,9 @@ public class StringSelector : MonoBehaviour {
         if(DefaultOptionIndex >= 0) {
             SetOption(DefaultOptionIndex);
         }
-        // Rebuilding discards the highlight set by SetOption above.
+        // Rebuilding discards the highlight set by SetOption above, so it is set again.
         UpdateOptions();
+        SetOption(current);
     }
     /// <summary>
     /// Rebuilds every row from Options and resizes the container to the rows' total height.

@@ -268,7 +268,7 @@ public class TutorialController : MonoBehaviour {
 
     IEnumerator SayText(string message) {
         string[] anims = new string[] { "Happy", "Roll", "Jump", "Stretch", "Flip"};
-        AlienHelperAnimator.Play(anims[Random.Range(0, anims.Length - 1)]);
+        AlienHelperAnimator.Play(anims[Random.Range(0, anims.Length)]);
         // currentText marks the active message. A newer SayText replaces it, and this coroutine
         // then stops typing.
         currentText = message;

@@ -67,19 +67,23 @@ public class GameJobTests : GameTest
         Tap(400, 300);
         Vector3 rest = Bodies()[0].Velocity;
         Choose("Moon");
-        Drag(600, 300, 650, 250);
+        string dragged = Drag(600, 300, 650, 250);
+        Tap(400, 100);
+        Vector3 tapped = Bodies()[2].Velocity;
         string aiming = Play("mouse 600 450", "down", "frames 10", "mouse 400 300", "frames 1", "show Input");
         Play("up", "frames 1");
         Play("mouse 200 300", "down", "frames 10", "ui on", "up", "frames 1", "ui off");
 
         GravityHandler[] bodies = Bodies();
-        Vector3 offset = bodies[2].transform.position - bodies[0].transform.position;
-        Assert.Equal(3, bodies.Length);
+        Vector3 offset = bodies[3].transform.position - bodies[0].transform.position;
+        Assert.Equal(4, bodies.Length);
         Assert.Equal(Vector3.zero, rest);
+        Assert.Single(dragged.Split('\n'), line => line == "sound: Pop");
+        Assert.Equal(Vector3.zero, tapped);
         Assert.True(bodies[1].Velocity.x < 0 && bodies[1].Velocity.z > 0);
         Assert.Contains("orbit around Star - Orange(Clone)", aiming);
-        Assert.InRange(Vector3.Dot(offset.normalized, bodies[2].Velocity.normalized), -0.05f, 0.05f);
-        Assert.Equal(Mathf.Sqrt(GravityHandler.G * 1000100 / offset.magnitude), bodies[2].Velocity.magnitude, 0);
+        Assert.InRange(Vector3.Dot(offset.normalized, bodies[3].Velocity.normalized), -0.05f, 0.05f);
+        Assert.Equal(Mathf.Sqrt(GravityHandler.G * 1000100 / offset.magnitude), bodies[3].Velocity.magnitude, 0);
     }
 
     [Fact]
@@ -221,7 +225,7 @@ public class GameJobTests : GameTest
         Run("frames 100");
         Vector3 warped = moon.transform.position;
         Choose("Missile");
-        string missile = Tap(400, 450) + Run("show Universe");
+        string missile = Tap(400, 450) + Run("show Universe") + Run("show Input");
         Open();
         Choose("Black Hole");
         Tap(400, 300);
@@ -231,6 +235,8 @@ public class GameJobTests : GameTest
         Assert.True(warped.x > 0);
         Assert.NotEqual(facing, moon.transform.forward);
         Assert.Contains("Exhaust  particles on", missile);
+        Assert.Matches("body Missile .* spin=0rpm", missile);
+        Assert.Contains("rpm=5", missile);
         Assert.Contains("sound: Suck", swallowed);
         Assert.Contains("lenses=1", swallowed);
         Assert.Single(Bodies());
@@ -291,6 +297,7 @@ public class GameJobTests : GameTest
         Tap(400, 500);
         Vector3 moved = Bodies()[1].transform.position;
         string loaded = Play("click Quickload", "frames 1");
+        Play("click Quickload", "frames 1");
 
         Assert.Contains("sound: Rewind", loaded);
         Assert.Contains("Exhaust  particles on", Run("show Universe"));
@@ -318,7 +325,7 @@ public class GameJobTests : GameTest
     public void J20_MenuAndWebsiteAfterConfirming()
     {
         Open();
-        string web = Play("click Website", "click Cancel Website", "click Website", "show Popup Container", "click Confirm Website");
+        string web = Play("click Website", "click Cancel Website", "click Website", "frames 1", "show Popup Container", "click Confirm Website");
         Play("click Menu", "click Cancel Menu", "frames 1");
         int stayed = Host.LoadedLevel;
         string menu = Play("click Menu", "show Popup Container", "click Confirm Menu", "frames 1");

@@ -70,6 +70,10 @@ public class MenuJobTests : GameTest
         SaveUniverse("Far", "click Settings", "set Gravity 0.1", "click Close Settings", "scroll 3", "frames 1");
         Vector3 camera = GameObject.Find("Main Camera").transform.position;
         Play("click Settings", "set Gravity 0", "click Close Settings");
+        string file = Path.Combine(Saves, "Far.gs3d");
+        SaveFile save = SaveFile.Deserialize(File.ReadAllBytes(file));
+        save.Objects[0].AffectedByGravity = save.Objects[0].ProducesGravity = save.Objects[0].AllowCollisionsObject = false;
+        File.WriteAllBytes(file, save.Serialize());
         Host.LoadLevel(0);
         Play("frames 30", "click Load Game", "click Far", "frames 300");
 
@@ -77,6 +81,7 @@ public class MenuJobTests : GameTest
         Assert.Equal(1, Host.LoadedLevel);
         Assert.Equal(1, GameObject.Find("Universe").transform.childCount);
         Assert.Equal(1000000, body.Mass);
+        Assert.False(body.AffectedByGravity || body.ProducesGravity || body.GetComponent<CollisionHandler>().AllowCollisionsObject);
         Assert.InRange(body.transform.position.x, 30, 40);
         Assert.InRange((camera - GameObject.Find("Main Camera").transform.position).magnitude, 0, 0.01f);
         Assert.Equal(GravityHandler.OriginalG + 0.1f, GravityHandler.G, 4);
@@ -91,7 +96,7 @@ public class MenuJobTests : GameTest
         string asked = Play("frames 30", "click Load Game", "click Old/Delete", "show Delete Popup");
         string kept = Play("click Cancel Delete", "frames 50", "show Load Game Screen");
         Assert.True(File.Exists(file));
-        string gone = Play("click Old/Delete", "click Confirm Delete", "frames 1", "show Load Game Screen");
+        string gone = Play("click Old/Delete", "click Cancel Delete", "click Old/Delete", "frames 1", "click Confirm Delete", "frames 1", "show Load Game Screen");
 
         Assert.Contains("Delete this saved game?", asked);
         Assert.Contains("\"Old\"", kept);

@@ -264,6 +264,10 @@ namespace UnityEngine
             c.resumeFrame = frame + 1;
             c.wakeTime = c.routine.Current is WaitForSeconds w ? Time.time + (double)w.seconds : 0;
         }
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            foreach (var c in coroutines) if (c.owner == owner) c.done = true;
+        }
         static void StopDeadCoroutines()
         {
             foreach (var c in coroutines) if (c.owner.destroyed || !c.owner.gameObject.live) c.done = true;

@@ -172,6 +172,7 @@ namespace UnityEngine
             if (mi == null) throw new MissingMethodException(GetType().Name, methodName);
             return Host.Invoke(this, mi, methodName, null) is IEnumerator e ? StartCoroutine(e) : null;
         }
+        public void StopAllCoroutines() => Host.StopCoroutines(this);
     }
 
     public class YieldInstruction { }
