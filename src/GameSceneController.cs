@@ -98,12 +98,17 @@ public class GameSceneController : MonoBehaviour
             return;
         var followTarget = InputController.cameraController.FollowedGameObject;
         var foundTarget = false;
+        GameObject firstTarget = null;
         foreach (Transform child in PhysicsController.Universe.transform)
         {
             var gb = child.gameObject.GetComponent<GravityHandler>();
             if(gb == null || !gb.ProducesGravity)
             {
                 continue;
+            }
+            if (firstTarget == null)
+            {
+                firstTarget = child.gameObject;
             }
             if (followTarget == null)
             {
@@ -124,7 +129,8 @@ public class GameSceneController : MonoBehaviour
                 return;
             }
         }
-        InputController.cameraController.FollowGameObject(PhysicsController.Universe.transform.GetChild(0).gameObject);
+        // Wraps to the first body that produces gravity, so that Cycle never stops on an asteroid.
+        InputController.cameraController.FollowGameObject(firstTarget != null ? firstTarget : PhysicsController.Universe.transform.GetChild(0).gameObject);
         UserInterfaceController.HudUIController.FollowOverlayImage.enabled = true;
         UserInterfaceController.HudUIController.FollowEnabledImage.enabled = true;
     }
@@ -185,6 +191,9 @@ public class GameSceneController : MonoBehaviour
     {
         GameSceneInputController.Enabled = true;
         SetPaused(false);
+        // G and collisions start as the settings screen shows them; a save sets its own G below.
+        GravityHandler.G = GravityHandler.OriginalG;
+        CollisionHandler.AllowCollisions = true;
         if (SaveLoadController.FileToLoad != null)
         {
             var serializedSaveFile = SaveLoadController.LoadFromFile(SaveLoadController.FileToLoad);

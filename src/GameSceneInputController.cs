@@ -464,6 +464,8 @@ public class GameSceneInputController : MonoBehaviour {
         SetNextBodyMass(SceneController.UserInterfaceController.BodySelectionUIController.MassSelector.GetValue());
         SetNextBodyRPM(SceneController.UserInterfaceController.BodySelectionUIController.RPMSelector.GetValue());
         SetNextBodyIsFixed(SceneController.UserInterfaceController.BodySelectionUIController.IsFixedToggle.isOn);
+        // The scene's repulsive toggle starts off.
+        SetNextBodyIsRepulsive(false);
 
         if (GameSceneController.True3D)
         {

@@ -50,6 +50,7 @@ public class TutorialController : MonoBehaviour {
     public const int PlayerZoomStep = 16;
     public const int ComputerRotateStep = 21;
     public const int PlayerRotateStep = 23;
+    public const int SelectBodyStep = 31;
     public const int LaunchPlanetStep = 40;
     public const int ComputerLaunchOrbitStep = 43;
     public const int LaunchPlanetOrbitStep = 46;
@@ -212,12 +213,14 @@ public class TutorialController : MonoBehaviour {
             }
         }
 
-        // A change in the selected prefab advances the step, whatever step is current. It is meant
-        // to complete the object-selection step, and the stored name is updated first so it fires
-        // once per change.
+        // A change in the selected prefab completes the object-selection step. The stored name is
+        // updated on every step, so it fires once per change, and the asteroid brush's own changes
+        // of prefab do not end a hands-on step.
         if(lastSelectedPrefabName != SceneController.InputController.NextBodyPrefabName) {
             lastSelectedPrefabName = SceneController.InputController.NextBodyPrefabName;
-            Forward();
+            if(currentStep == SelectBodyStep) {
+                Forward();
+            }
         }
         // The destroy step completes once the Sun reference becomes null after the body is
         // destroyed.
@@ -622,6 +625,7 @@ public class TutorialController : MonoBehaviour {
             case 34:
                 AcceptButton.SetActive(false);
                 allowProgression = true;
+                buttonJustClicked = true;
                 SayMessage("Great! Now for the fun part.");
                 break;
             case 35:

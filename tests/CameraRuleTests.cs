@@ -72,8 +72,8 @@ public class CameraRuleTests : RuleTest
     {
         StartGame();
         GravityHandler.G = 0;
-        GravityHandler first = Launch("Moon", 100, new Vector3(20, 0, 0), new Vector3(0, 0, 10));
         Launch("Asteroid 1", 10, new Vector3(0, 0, 20), Vector3.zero);
+        GravityHandler first = Launch("Moon", 100, new Vector3(20, 0, 0), new Vector3(0, 0, 10));
         GravityHandler second = Launch("Moon", 100, new Vector3(-20, 0, 0), Vector3.zero);
         Run("click Cycle");
         Assert.Equal(first.gameObject, Controller().FollowedGameObject);

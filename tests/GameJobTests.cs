@@ -51,6 +51,8 @@ public class GameJobTests : GameTest
         int held = GameObject.Find("Mass").GetComponent<IntSelector>().GetValue();
         string next = Play("set RPM Input 12", "set Fixed on", "set Repulsive on", "set Mass Input ?", "show Input");
         string hud = Play("click Accept", "show HUD");
+        Open();
+        string fresh = Run("show Input");
 
         Assert.Contains("\"Ridiculous\" locked", locked);
         Assert.Contains("input \"10001\"", clicked);
@@ -58,6 +60,7 @@ public class GameJobTests : GameTest
         Assert.Contains("next Gas Giant m=0 rpm=12 fixed repulsive", next);
         Assert.Contains("HUD  canvas on", hud);
         Assert.Contains("Gas Giant(Clone)", hud);
+        Assert.DoesNotContain("repulsive", fresh);
     }
 
     [Fact]
@@ -247,10 +250,12 @@ public class GameJobTests : GameTest
     {
         Open();
         Tap(400, 300);
-        Play("click Settings", "set Music Volume 0.2", "set Effects Volume 0.3", "set Ambient Light 4", "set Draw Paths on", "set Show Statistics on", "click Close Settings", "frames 2");
+        Play("click Settings", "set Music Volume 0.2", "set Effects Volume 0.3", "set Ambient Light 4", "set Draw Paths on", "set Show Statistics on", "set Gravity 0.1", "set Collisions off", "click Close Settings", "frames 2");
         string shown = Run("show Statistics") + Run("show Universe");
         Open();
         string again = Play("click Settings", "show Settings Screen");
+        Assert.Equal(GravityHandler.OriginalG, GravityHandler.G);
+        Assert.True(CollisionHandler.AllowCollisions);
 
         Assert.Contains("\"FPS: 50\"", shown);
         Assert.Contains("\"Objects: 1\"", shown);

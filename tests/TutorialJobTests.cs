@@ -45,7 +45,7 @@ public class TutorialJobTests : GameTest
         Run("click Creation Lesson");
         Play("down", "frames 1", "up", "frames 1", "click Tutorial Bodies");
         string chosen = Taps(3, 0) + Play("click Moon", "frames 40", "show Speech");
-        Play("down", "frames 1", "up", "frames 1", "click Tutorial Accept");
+        string accepted = Play("down", "frames 1", "up", "frames 1", "down", "frames 1", "click Tutorial Accept", "up", "frames 40", "show Speech");
         Taps(3, 0);
         Play("send Finger Press", "frames 10", "send Finger Release", "frames 1");
         int demo = GameObject.Find("Universe").transform.childCount;
@@ -71,6 +71,7 @@ public class TutorialJobTests : GameTest
         Assert.Contains("\"As you can", rotateMode);
         Assert.Contains("\"Brilliant!", rotated);
         Assert.Contains("\"Not what I", chosen);
+        Assert.Contains("\"Great!", accepted);
         Assert.Equal(5, demo);
         Assert.Contains("\"Super! As", launched);
         Assert.Contains("\"Awesome!", destroyMode);

@@ -45,6 +45,18 @@ public class TutorialRuleTests : RuleTest
     }
 
     [Fact]
+    public void AsteroidBrushDoesNotEndTheLaunchStep()
+    {
+        StartGame(2);
+        Game.InputController.SetNextBodyTemplate("Asteroid 1");
+        Play("send Tutorial SetStep 40", "frames 1", "mouse 300 300", "down", "frames 1");
+        for (int x = 320; x <= 500; x += 20)
+            Play("mouse " + x + " 300", "frames 3");
+        Assert.Contains("HUD  canvas off", Run("show HUD"));
+        Assert.True(Game.PhysicsController.Universe.transform.childCount > 5);
+    }
+
+    [Fact]
     public void TimedStepAdvancesOnlyOnItsOwnStep()
     {
         StartGame(2);
