@@ -96,7 +96,7 @@ public class MenuJobTests : GameTest
         string asked = Play("frames 30", "click Load Game", "click Old/Delete", "show Delete Popup");
         string kept = Play("click Cancel Delete", "frames 50", "show Load Game Screen");
         Assert.True(File.Exists(file));
-        string gone = Play("click Old/Delete", "click Cancel Delete", "click Old/Delete", "frames 1", "click Confirm Delete", "frames 1", "show Load Game Screen");
+        string gone = Play("click Old/Delete", "click Confirm Delete", "frames 1", "show Load Game Screen");
 
         Assert.Contains("Delete this saved game?", asked);
         Assert.Contains("\"Old\"", kept);
