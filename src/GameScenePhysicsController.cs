@@ -23,7 +23,7 @@ public class GameScenePhysicsController : MonoBehaviour {
     /// </summary>
     public void SetGravitationalConstantAdjustment(float value)
     {
-        GravityHandler.G = 0.04386491f + (value);
+        GravityHandler.G = GravityHandler.OriginalG + value;
     }
     
     public void ClearUniverse()

@@ -218,7 +218,7 @@ public class MainMenuSceneController : MonoBehaviour
 		string screenshotPath = fileName + " - screenshot.png";
 		if (File.Exists (screenshotPath))
 		{
-			Texture2D texture = new Texture2D (220, 150, TextureFormat.Alpha8, false);
+			Texture2D texture = new Texture2D (SaveFile.ScreenshotWidth, SaveFile.ScreenshotHeight, TextureFormat.Alpha8, false);
 			texture.LoadImage (File.ReadAllBytes (screenshotPath));
 			savedGameInstance.ScreenshotImage.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
 			savedGameInstance.ScreenshotImage.color = new Color (1f, 1f, 1f, 1f);

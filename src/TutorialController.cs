@@ -355,7 +355,7 @@ public class TutorialController : MonoBehaviour {
         // Launch velocity is the vector from the finger's release point back to the body, so the
         // launch goes opposite to the drag, like a slingshot.
         Vector3 initialVelocity = SceneController.InputController.NextBody.transform.position - SceneController.InputController.cameraController.GetWorldCoordinates(TutorialCamera.WorldToScreenPoint(Finger.transform.position));
-        initialVelocity *= 1f;
+        initialVelocity *= GameSceneInputController.BodyVelocityMultiplier;
         // In the orbit demo the drag is replaced by a circular orbit velocity around the Sun.
         if(currentStep == ComputerLaunchOrbitStep) {
             Vector3 objectToBeOrbited = SceneController.InputController.NextBody.transform.position - Sun.transform.position;
@@ -444,7 +444,7 @@ public class TutorialController : MonoBehaviour {
                 }
                 SayMessage(speech);
                 break;
-            case 9:
+            case ComputerPanStep:
                 allowProgression = false;
                 // The blocker is hidden so the scene under the fingers stays visible during the
                 // demo.
@@ -465,7 +465,7 @@ public class TutorialController : MonoBehaviour {
                 StartCoroutine(HideSpeechBubbleAfterTime(speech2.Length * TimeBetweenCharacters + 2));
                 StartCoroutine(ForwardAfterTime(speech2.Length * TimeBetweenCharacters + 2.2f));
                 break;
-            case 11:
+            case PlayerPanStep:
                 actionTime = 0;
                 RaycastBlocker.Hide();
                 allowProgression = false;
@@ -489,7 +489,7 @@ public class TutorialController : MonoBehaviour {
                 }
                 SayMessage(speech9);
                 break;
-            case 14:
+            case ComputerZoomStep:
                 allowProgression = false;
                 RaycastBlocker.Hide();
                 FingersAnimator.gameObject.SetActive(true);
@@ -506,7 +506,7 @@ public class TutorialController : MonoBehaviour {
                 StartCoroutine(HideSpeechBubbleAfterTime(speech4.Length * TimeBetweenCharacters + 4));
                 StartCoroutine(ForwardAfterTime(speech4.Length * TimeBetweenCharacters + 4.2f));
                 break;
-            case 16:
+            case PlayerZoomStep:
                 actionTime = 0;
                 // The scroll total restarts for every zoom attempt.
                 accumulatedMouseScrollDelta = 0;
@@ -545,7 +545,7 @@ public class TutorialController : MonoBehaviour {
                 }
                 SayMessage(speech11);
                 break;
-            case 21:
+            case ComputerRotateStep:
                 allowProgression = false;
                 RaycastBlocker.Hide();
                 FingersAnimator.gameObject.SetActive(true);
@@ -562,7 +562,7 @@ public class TutorialController : MonoBehaviour {
                 StartCoroutine(HideSpeechBubbleAfterTime(speech10.Length * TimeBetweenCharacters + 2));
                 StartCoroutine(ForwardAfterTime(speech10.Length * TimeBetweenCharacters + 2.2f));
                 break;
-            case 23:
+            case PlayerRotateStep:
                 actionTime = 0;
                 RaycastBlocker.Hide();
                 allowProgression = false;
@@ -602,7 +602,7 @@ public class TutorialController : MonoBehaviour {
             case 30:
                 SayMessage("Go on then, select an object.");
                 break;
-            case 31:
+            case SelectBodyStep:
                 RaycastBlocker.Hide();
                 // Deactivated as well as hidden, so taps reach the selection screen behind the
                 // alien.
@@ -657,7 +657,7 @@ public class TutorialController : MonoBehaviour {
                 StartCoroutine(HideSpeechBubbleAfterTime(speech5.Length * TimeBetweenCharacters + 3));
                 StartCoroutine(ForwardAfterTime(speech5.Length * TimeBetweenCharacters + 3.2f));
                 break;
-            case 40:
+            case LaunchPlanetStep:
                 actionTime = 0;
 
                 ResetUniverse();
@@ -684,7 +684,7 @@ public class TutorialController : MonoBehaviour {
 
                 SayMessage("However, you can place things perfectly by dragging over the object you want to orbit like this.");
                 break;
-            case 43:
+            case ComputerLaunchOrbitStep:
                 allowProgression = false;
                 AlienCamera.enabled = false;
                 RaycastBlocker.Hide();
@@ -705,7 +705,7 @@ public class TutorialController : MonoBehaviour {
                 StartCoroutine(HideSpeechBubbleAfterTime(speech6.Length * TimeBetweenCharacters + 3));
                 StartCoroutine(ForwardAfterTime(speech6.Length * TimeBetweenCharacters + 3.2f));
                 break;
-            case 46:
+            case LaunchPlanetOrbitStep:
                 actionTime = 0;
 
                 ResetUniverse();
@@ -736,7 +736,7 @@ public class TutorialController : MonoBehaviour {
                 SayMessage("This means that whatever you click on now will be destroyed! " +
                     "\nTry clicking on the sun to destroy it.");
                 break;
-            case 50:
+            case SunDestroyedStep:
                 // ResetUniverse below assigns a new Sun, so the Sun == null check in Update fires
                 // only when the player destroys it.
                 buttonJustClicked = true;
@@ -776,7 +776,7 @@ public class TutorialController : MonoBehaviour {
                 ClearUniverseButton.SetActive(false);
                 SayMessage("Thats the basics of universe construction.");
                 break;
-            case 56:
+            case LastStep:
                 SetStep(2);
                 break;
         }
