@@ -69,7 +69,7 @@ public class GameSceneController : MonoBehaviour
         }
         foreach (Transform child in PhysicsController.Universe.transform)
         {
-            var copyObj = Instantiate(child.gameObject) as GameObject;
+            var copyObj = Instantiate(child.gameObject);
             copyObj.transform.SetParent(QuicksaveUniverse.transform);
         }
     }
@@ -179,7 +179,7 @@ public class GameSceneController : MonoBehaviour
     {
         AudioController.SetMusicVolume(PlayerPrefs.GetFloat("MusicVolume"));
         AudioController.SetSFXVolume(PlayerPrefs.GetFloat("SfxVolume"));
-        True3D = PlayerPrefs.GetInt("ExpertMode") == 1 ? true : false;
+        True3D = PlayerPrefs.GetInt("ExpertMode") == 1;
         QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("UniversalQualityLevel"));
         UserInterfaceController.SettingsUIController.MusicVolumeSlider.value = AudioController.Music.volume;
         UserInterfaceController.SettingsUIController.SfxVolumeSlider.value = AudioController.Select.volume;        

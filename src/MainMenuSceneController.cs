@@ -199,7 +199,7 @@ public class MainMenuSceneController : MonoBehaviour
 	void LoadGameInstance(string fileName)
 	{
 		SaveFile save = SaveFile.Deserialize(File.ReadAllBytes(fileName));
-		GameObject newInstance = Instantiate (this.SavedGameInstance) as GameObject;
+		GameObject newInstance = Instantiate (this.SavedGameInstance);
 		RectTransform instanceTransform = newInstance.GetComponent<RectTransform> ();
 		float padding = 30;
 		RectTransform containerTransform = SavedGamesContainer.GetComponent<RectTransform> ();

@@ -117,7 +117,7 @@ public class SaveFile
         foreach (var simObj in Objects)
         {
             var body = Resources.Load(simObj.PrefabName, typeof(GameObject)) as GameObject;
-            body = GameObject.Instantiate(body) as GameObject;
+            body = GameObject.Instantiate(body);
             body.transform.SetParent(universe.transform);
             var scale = GameSceneInputController.MassToScale (simObj.Mass);
             var gravityBehaviour = body.AddComponent<GravityHandler> ();
@@ -176,7 +176,7 @@ public class SaveFile
 
             if (simObj.PrefabName != "Asteroid 1" && simObj.PrefabName != "Asteroid 2" && simObj.PrefabName != "Asteroid 3")
             {
-                collisionHandler.Explosion = GameObject.Instantiate(sceneController.GraphicsController.Explosion) as GameObject;
+                collisionHandler.Explosion = GameObject.Instantiate(sceneController.GraphicsController.Explosion);
                 collisionHandler.Explosion.transform.SetParent(body.transform);
                 collisionHandler.Explosion.transform.localPosition = Vector3.zero;
                 collisionHandler.Explosion.SetActive(false);

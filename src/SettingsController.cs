@@ -77,7 +77,7 @@ public class SettingsController : MonoBehaviour {
     	float width = 800f;
     	// Keeps the current aspect ratio; at 1080x1920 and index 1 the height becomes 1.778 * 1200
     	// = 2133.
-    	float ratio = (float) Screen.height / (float) Screen.width;
+    	float ratio = (float) Screen.height / Screen.width;
     
 	    // Any index other than 0, 1 or 2 keeps the 800 width.
 	    switch (index) {
