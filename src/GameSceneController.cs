@@ -101,8 +101,8 @@ public class GameSceneController : MonoBehaviour
         GameObject firstTarget = null;
         foreach (Transform child in PhysicsController.Universe.transform)
         {
-            var gb = child.gameObject.GetComponent<GravityHandler>();
-            if(gb == null || !gb.ProducesGravity)
+            var gravity = child.gameObject.GetComponent<GravityHandler>();
+            if(gravity == null || !gravity.ProducesGravity)
             {
                 continue;
             }

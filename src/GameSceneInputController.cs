@@ -895,9 +895,9 @@ public class GameSceneInputController : MonoBehaviour {
             Vector3 delta = FollowVisualizer.transform.position - child.position;
             float distance = delta.magnitude;
 
-            float probableDestroyRadius = cameraController.GetRadius() * GameSceneInputController.FollowRadiusMultiplier;
+            float probableFollowRadius = cameraController.GetRadius() * GameSceneInputController.FollowRadiusMultiplier;
             Vector3 childScale = child.gameObject.transform.localScale;
-            if (distance < probableDestroyRadius + childScale.magnitude / 2)
+            if (distance < probableFollowRadius + childScale.magnitude / 2)
             {
                 if (closestGameObject == null)
                 {
@@ -906,13 +906,10 @@ public class GameSceneInputController : MonoBehaviour {
                 else
                 {
                     //Closer?
-                    Vector3 delta2 = child.position - FollowVisualizer.transform.position;
-                    float distance2 = delta2.magnitude;
+                    Vector3 closestDelta = closestGameObject.transform.position - FollowVisualizer.transform.position;
+                    float closestDistance = closestDelta.magnitude;
 
-                    Vector3 delta3 = closestGameObject.transform.position - FollowVisualizer.transform.position;
-                    float distance3 = delta3.magnitude;
-
-                    if (distance2 < distance3)
+                    if (distance < closestDistance)
                     {
                         closestGameObject = child.gameObject;
                     }

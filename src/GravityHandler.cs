@@ -91,9 +91,9 @@ public class GravityHandler : MonoBehaviour
         }
 
         // Test if the node is far away enough for a far region force calculation
-        float distance = node.GetRegion().SideLength / (node.GetRegion().Center - handler.transform.position).magnitude;
+        float sizeToDistanceRatio = node.GetRegion().SideLength / (node.GetRegion().Center - handler.transform.position).magnitude;
         // The root is never approximated.
-        if (node != UniverseOctree.Root && distance < GravitationalAccuracy)
+        if (node != UniverseOctree.Root && sizeToDistanceRatio < GravitationalAccuracy)
         {
             // Divide by zero should be caught because the object will always at least be in the root region
             // The external calculation can be done to the total mass object

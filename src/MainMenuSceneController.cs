@@ -43,8 +43,8 @@ public class MainMenuSceneController : MonoBehaviour
 		if (firstLaunch == 0)
 		{
 			// Loading example save scenes.
-			Object[] saveFolder = Resources.LoadAll("Saves", typeof(TextAsset));
-			foreach (Object o in saveFolder)
+			Object[] saveFiles = Resources.LoadAll("Saves", typeof(TextAsset));
+			foreach (Object o in saveFiles)
 				File.WriteAllBytes(SaveFile.SavedGamesPath + o.name + ".gs3d", ((TextAsset)o).bytes);
 
 			Object[] saveScreenshots = Resources.LoadAll("Saves", typeof(Texture2D));

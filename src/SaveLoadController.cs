@@ -184,19 +184,19 @@ public class SaveFile
             }
             if (simObj.PrefabName == "Black Hole")
             {
-                var blackHoleBeh = body.GetComponent<BlackHoleBehaviour>();
-                if(blackHoleBeh != null)
+                var blackHoleBehaviour = body.GetComponent<BlackHoleBehaviour>();
+                if(blackHoleBehaviour != null)
                 {
-                    blackHoleBeh.SceneController = sceneController;
+                    blackHoleBehaviour.SceneController = sceneController;
                 }
                 collisionHandler.AllowCollisionsObject = false;
             }
             if (simObj.PrefabName == "Wormhole")
             {
-                var wormholeBeh = body.GetComponent<WormholeBehaviour>();
-                if (wormholeBeh != null)
+                var wormholeBehaviour = body.GetComponent<WormholeBehaviour>();
+                if (wormholeBehaviour != null)
                 {
-                    wormholeBeh.SceneController = sceneController;
+                    wormholeBehaviour.SceneController = sceneController;
                 }
                 collisionHandler.AllowCollisionsObject = false;
             }

@@ -66,8 +66,8 @@ public class StringSelector : MonoBehaviour {
     public void UpdateOptions() {
         // Destroy options
         if(selections != null) {
-            foreach(StringSelection go in selections) {
-                Destroy(go.gameObject);
+            foreach(StringSelection selection in selections) {
+                Destroy(selection.gameObject);
             }
         }
         // Create options

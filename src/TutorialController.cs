@@ -435,14 +435,14 @@ public class TutorialController : MonoBehaviour {
                 TutorialSelectionButtons.SetActive(false);
                 allowProgression = true;
                 buttonJustClicked = true;
-                string speech = "The camera can be moved around by dragging 2 fingers on the screen";
+                string panSpeech = "The camera can be moved around by dragging 2 fingers on the screen";
                 // Mobile players get no mention of mouse controls.
                 if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WP8Player) {
-                    speech += ".";
+                    panSpeech += ".";
                 } else {
-                    speech += ", or by dragging with the right button pressed if you have a mouse.";
+                    panSpeech += ", or by dragging with the right button pressed if you have a mouse.";
                 }
-                SayMessage(speech);
+                SayMessage(panSpeech);
                 break;
             case ComputerPanStep:
                 allowProgression = false;
@@ -458,12 +458,12 @@ public class TutorialController : MonoBehaviour {
 
                 allowProgression = true;
                 FingersAnimator.gameObject.SetActive(false);
-                string speech2 = "Now you give it a try!";
-                SayMessage(speech2);
+                string panTrySpeech = "Now you give it a try!";
+                SayMessage(panTrySpeech);
                 // The bubble hides 0.2 s before the advance, for example 22 * 0.025 + 2 = 2.55 s,
                 // with the advance at 2.75 s.
-                StartCoroutine(HideSpeechBubbleAfterTime(speech2.Length * TimeBetweenCharacters + 2));
-                StartCoroutine(ForwardAfterTime(speech2.Length * TimeBetweenCharacters + 2.2f));
+                StartCoroutine(HideSpeechBubbleAfterTime(panTrySpeech.Length * TimeBetweenCharacters + 2));
+                StartCoroutine(ForwardAfterTime(panTrySpeech.Length * TimeBetweenCharacters + 2.2f));
                 break;
             case PlayerPanStep:
                 actionTime = 0;
@@ -481,13 +481,13 @@ public class TutorialController : MonoBehaviour {
             case 13:
                 ResetUniverse();
 
-                string speech9 = "Next we need to learn how to zoom. To zoom, pinch two fingers together like this";
+                string zoomSpeech = "Next we need to learn how to zoom. To zoom, pinch two fingers together like this";
                 if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WP8Player) {
-                    speech9 += ".";
+                    zoomSpeech += ".";
                 } else {
-                    speech9 += ", or scroll if you have a mouse.";
+                    zoomSpeech += ", or scroll if you have a mouse.";
                 }
-                SayMessage(speech9);
+                SayMessage(zoomSpeech);
                 break;
             case ComputerZoomStep:
                 allowProgression = false;
@@ -501,10 +501,10 @@ public class TutorialController : MonoBehaviour {
 
                 allowProgression = true;
                 FingersAnimator.gameObject.SetActive(false);
-                string speech4 = "Now you give it a try!";
-                SayMessage(speech4);
-                StartCoroutine(HideSpeechBubbleAfterTime(speech4.Length * TimeBetweenCharacters + 4));
-                StartCoroutine(ForwardAfterTime(speech4.Length * TimeBetweenCharacters + 4.2f));
+                string zoomTrySpeech = "Now you give it a try!";
+                SayMessage(zoomTrySpeech);
+                StartCoroutine(HideSpeechBubbleAfterTime(zoomTrySpeech.Length * TimeBetweenCharacters + 4));
+                StartCoroutine(ForwardAfterTime(zoomTrySpeech.Length * TimeBetweenCharacters + 4.2f));
                 break;
             case PlayerZoomStep:
                 actionTime = 0;
@@ -523,9 +523,9 @@ public class TutorialController : MonoBehaviour {
             case 18:
                 allowProgression = false;
 
-                string speech3 = "This toggle switches between moving and rotating the camera. Try giving it a click.";
+                string toggleSpeech = "This toggle switches between moving and rotating the camera. Try giving it a click.";
                 // Progression waits for the toggle button, which is expected to advance the step.
-                SayMessage(speech3);
+                SayMessage(toggleSpeech);
                 RotationPanButton.SetActive(true);
                 break;
             case 19:
@@ -539,11 +539,11 @@ public class TutorialController : MonoBehaviour {
             case 20:
                 ResetUniverse();
 
-                string speech11 = "The camera can be rotated in the same way as it can be moved.";
+                string rotateSpeech = "The camera can be rotated in the same way as it can be moved.";
                 if(Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.WP8Player) {
-                    speech11 += " If you have a mouse, you can also drag with the middle or right button pressed.";
+                    rotateSpeech += " If you have a mouse, you can also drag with the middle or right button pressed.";
                 }
-                SayMessage(speech11);
+                SayMessage(rotateSpeech);
                 break;
             case ComputerRotateStep:
                 allowProgression = false;
@@ -557,10 +557,10 @@ public class TutorialController : MonoBehaviour {
 
                 allowProgression = true;
                 FingersAnimator.gameObject.SetActive(false);
-                string speech10 = "Now you give it a try!";
-                SayMessage(speech10);
-                StartCoroutine(HideSpeechBubbleAfterTime(speech10.Length * TimeBetweenCharacters + 2));
-                StartCoroutine(ForwardAfterTime(speech10.Length * TimeBetweenCharacters + 2.2f));
+                string rotateTrySpeech = "Now you give it a try!";
+                SayMessage(rotateTrySpeech);
+                StartCoroutine(HideSpeechBubbleAfterTime(rotateTrySpeech.Length * TimeBetweenCharacters + 2));
+                StartCoroutine(ForwardAfterTime(rotateTrySpeech.Length * TimeBetweenCharacters + 2.2f));
                 break;
             case PlayerRotateStep:
                 actionTime = 0;
@@ -651,11 +651,11 @@ public class TutorialController : MonoBehaviour {
 
                 AlienCamera.enabled = true;
                 allowProgression = true;
-                string speech5 = "Give it a few goes!";
-                SayMessage(speech5);
+                string launchTrySpeech = "Give it a few goes!";
+                SayMessage(launchTrySpeech);
                 // 19 * 0.025 + 3 = 3.475 s before hiding, and the advance at 3.675 s.
-                StartCoroutine(HideSpeechBubbleAfterTime(speech5.Length * TimeBetweenCharacters + 3));
-                StartCoroutine(ForwardAfterTime(speech5.Length * TimeBetweenCharacters + 3.2f));
+                StartCoroutine(HideSpeechBubbleAfterTime(launchTrySpeech.Length * TimeBetweenCharacters + 3));
+                StartCoroutine(ForwardAfterTime(launchTrySpeech.Length * TimeBetweenCharacters + 3.2f));
                 break;
             case LaunchPlanetStep:
                 actionTime = 0;
@@ -700,10 +700,10 @@ public class TutorialController : MonoBehaviour {
                 RaycastBlocker.Show();
                 AlienCamera.enabled = true;
                 allowProgression = true;
-                string speech6 = "Give it a few goes!";
-                SayMessage(speech6);
-                StartCoroutine(HideSpeechBubbleAfterTime(speech6.Length * TimeBetweenCharacters + 3));
-                StartCoroutine(ForwardAfterTime(speech6.Length * TimeBetweenCharacters + 3.2f));
+                string orbitTrySpeech = "Give it a few goes!";
+                SayMessage(orbitTrySpeech);
+                StartCoroutine(HideSpeechBubbleAfterTime(orbitTrySpeech.Length * TimeBetweenCharacters + 3));
+                StartCoroutine(ForwardAfterTime(orbitTrySpeech.Length * TimeBetweenCharacters + 3.2f));
                 break;
             case LaunchPlanetOrbitStep:
                 actionTime = 0;
