@@ -97,8 +97,6 @@ public class IntSelector : MonoBehaviour {
         else {
             NumberDisplay.text = "" + value;
         }
-        // This assigns the field to itself; the clamped value is already stored above.
-        value = value;
     }
     public void IncrementValue() {
         SetValue(value+1);
