@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game's jobs (J8-J20), driven through level 1 as a user drives it.
+/// The game's jobs, driven through level 1 as a user drives it.
 /// </summary>
 public class GameJobTests : GameTest
 {
@@ -41,7 +41,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J8_ChooseTheNextBody()
+    public void ChooseTheNextBody()
     {
         Open();
         string locked = Play("click Bodies", "click Black Hole", "show Mass Input");
@@ -64,7 +64,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J9_TapPlacesAndDragLaunches()
+    public void TapPlacesAndDragLaunches()
     {
         Open();
         Tap(400, 300);
@@ -90,7 +90,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J10_AsteroidBrushSprays()
+    public void AsteroidBrushSprays()
     {
         Open();
         Choose("Asteroids");
@@ -107,7 +107,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J11_GravityAttractsAndRepels()
+    public void GravityAttractsAndRepels()
     {
         Open();
         Choose("Star", "set Fixed on");
@@ -139,7 +139,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J12_CollidingBodiesMerge()
+    public void CollidingBodiesMerge()
     {
         Open();
         Choose("Moon");
@@ -161,7 +161,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J13_DestroyToolBlastsBodies()
+    public void DestroyToolBlastsBodies()
     {
         Open();
         Run("set Time 0");
@@ -182,7 +182,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J14_CameraPansRotatesZoomsAndFollows()
+    public void CameraPansRotatesZoomsAndFollows()
     {
         Open();
         Tap(400, 300);
@@ -215,7 +215,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J15_SpecialBodies()
+    public void SpecialBodies()
     {
         Open();
         Choose("Wormhole");
@@ -246,7 +246,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J16_GameSettingsAndStatistics()
+    public void GameSettingsAndStatistics()
     {
         Open();
         Tap(400, 300);
@@ -268,7 +268,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J17_SaveUnderAName()
+    public void SaveUnderAName()
     {
         Open(0); // the menu makes the saves folder
         Open();
@@ -290,7 +290,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J18_QuicksaveAndQuickload()
+    public void QuicksaveAndQuickload()
     {
         Open();
         Tap(400, 300);
@@ -312,7 +312,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J19_ClearTheUniverseAfterConfirming()
+    public void ClearTheUniverseAfterConfirming()
     {
         Open();
         Tap(400, 300);
@@ -327,7 +327,7 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void J20_MenuAndWebsiteAfterConfirming()
+    public void MenuAndWebsiteAfterConfirming()
     {
         Open();
         string web = Play("click Website", "click Cancel Website", "click Website", "frames 1", "show Popup Container", "click Confirm Website");

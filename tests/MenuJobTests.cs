@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main menu's jobs (J1-J7), driven through level 0 as a user drives it.
+/// The main menu's jobs, driven through level 0 as a user drives it.
 /// </summary>
 public class MenuJobTests : GameTest
 {
@@ -24,7 +24,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J1_MenuListsSavedGamesAsCards()
+    public void MenuListsSavedGamesAsCards()
     {
         Host.LoadLevel(0);
         string empty = Play("frames 30", "click Load Game", "show Load Game Screen");
@@ -42,7 +42,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J2_NewGameLoadsBehindTheProgressBar()
+    public void NewGameLoadsBehindTheProgressBar()
     {
         Host.LoadLevel(0);
         string loading = Play("frames 30", "click New Game", "frames 200", "show Menu Canvas");
@@ -55,7 +55,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J3_TutorialOpensLevel2()
+    public void TutorialOpensLevel2()
     {
         Host.LoadLevel(0);
         Play("frames 30", "click Tutorial", "frames 250");
@@ -65,7 +65,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J4_SavedGameLoadsFromItsCard()
+    public void SavedGameLoadsFromItsCard()
     {
         SaveUniverse("Far", "click Settings", "set Gravity 0.1", "click Close Settings", "scroll 3", "frames 1");
         Vector3 camera = GameObject.Find("Main Camera").transform.position;
@@ -88,7 +88,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J5_DeleteAfterConfirmingOnly()
+    public void DeleteAfterConfirmingOnly()
     {
         SaveUniverse("Old");
         string file = Path.Combine(Saves, "Old.gs3d");
@@ -107,7 +107,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J6_MenuSettingsAreKept()
+    public void MenuSettingsAreKept()
     {
         Host.LoadLevel(0);
         Play("frames 30", "click Settings", "frames 1", "set Music Volume 0.3", "set Effects Volume 0.2", "set Expert Mode on", "click Quality", "click High", "click Close Settings");
@@ -129,7 +129,7 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
-    public void J7_MenuNavigation()
+    public void MenuNavigation()
     {
         Host.LoadLevel(0);
         string load = Play("frames 30", "click Load Game", "show Menu Canvas");

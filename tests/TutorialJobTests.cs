@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tutorial's job (J21), its three lessons driven through level 2 as a user drives them.
+/// The tutorial's job, its three lessons driven through level 2 as a user drives them.
 /// </summary>
 public class TutorialJobTests : GameTest
 {
@@ -18,7 +18,7 @@ public class TutorialJobTests : GameTest
     }
 
     [Fact]
-    public void J21_AlienTeachesTheLessons()
+    public void AlienTeachesTheLessons()
     {
         GameJobTests.Open(2);
         CameraController camera = GameObject.Find("Main Camera").GetComponent<CameraController>();
